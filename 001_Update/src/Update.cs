@@ -753,9 +753,7 @@ namespace Update
 
         public DictResult(Exception e)
         {
-            // The exception path sets code 99, which is none of the named constants, so callers
-            // should test for failure as "not RESULT_SUCCESS".
-            this.resultCd = 99;
+            this.resultCd = RESULT_ERROR_NO_ELSE;
             this.resultMessage = "その他のエラーです。：" + e.Message;
         }
 

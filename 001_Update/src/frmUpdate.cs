@@ -4,9 +4,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
-using Radi.Util;
-using Radi.Dao;
-using Radi.Geta;
 using System.Threading;
 
 namespace Update

@@ -169,12 +169,11 @@ namespace Search
 			try
 			{
 				OleDbCommand command = new OleDbCommand(sql, connection);
-				// Requiring a character on both sides excludes rows where the keyword starts the
-				// word, which the prefix step already returned. A row whose keyword sits only at
-				// the very end still misses, since "_%" needs a trailing character.
-				command.Parameters.AddWithValue("@Word1", "%_" + keyword + "_%");
-				command.Parameters.AddWithValue("@Word2", "%_" + keyword + "_%");
-				command.Parameters.AddWithValue("@Word3", "%_" + keyword + "_%");
+				// Requiring a character before the keyword excludes rows where the keyword starts
+				// the word, which the prefix step already returned.
+				command.Parameters.AddWithValue("@Word1", "%_" + keyword + "%");
+				command.Parameters.AddWithValue("@Word2", "%_" + keyword + "%");
+				command.Parameters.AddWithValue("@Word3", "%_" + keyword + "%");
 
 				connection.Open();
 				reader = command.ExecuteReader();
