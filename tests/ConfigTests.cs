@@ -10,7 +10,6 @@ public class ConfigTests
 		string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 		string ini = dir + "\\Radiology.ini";
 		File.WriteAllText(Path.Combine(dir, "Radiology.ini"), "[other]\nGetaResultMax=1\n[system]\n  getaresultmax =  7 \n");
-		System.Console.WriteLine("StartupPath=" + Application.StartupPath);
 		Assert.Equal("7", Update.Config.getValue("GetaResultMax", ini));
 		Assert.Equal("7", Search.Config.getValue("GetaResultMax", ini));
 		Assert.Equal("", Update.Config.getValue("ConnectionString", ini));
