@@ -12,9 +12,21 @@ public class UpdateTests
 {
 	static readonly Encoding ShiftJis = Encoding.GetEncoding("Shift_JIS");
 
+	/// <summary>Message boxes that the update showed; each is closed at once.</summary>
+	int boxes;
+
 	/// <summary>Chooses the CSV and presses アップデート on the form, made as Main makes it.</summary>
-	static frmUpdate RunUpdate(TestPlace place, string csv)
+	frmUpdate RunUpdate(TestPlace place, string csv)
 	{
+		System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+		timer.Tick += delegate
+		{
+			foreach (Form open in Application.OpenForms)
+			{
+				if (!(open is frmUpdate)) { boxes++; open.Close(); break; }
+			}
+		};
+		timer.Start();
 		string csvFile = Path.Combine(place.Dir, "words.csv");
 		File.WriteAllText(csvFile, csv, ShiftJis);
 		frmUpdate form = new frmUpdate();
@@ -23,6 +35,7 @@ public class UpdateTests
 		typeof(frmUpdate).GetField("iniFilePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, place.Ini);
 		Control<TextBox>(form, "txtFile").Text = csvFile;
 		Control<Button>(form, "btnUpdate").PerformClick();
+		timer.Stop();
 		return form;
 	}
 
@@ -37,14 +50,15 @@ public class UpdateTests
 	public void UpdateAddsUpdatesAndDeletesAndWritesEachBadLineToTheErrorFile()
 	{
 		TestPlace place = new TestPlace();
-		frmUpdate form = RunUpdate(place, Words + "3,腹部,ふくぶ\n0,,x\n0,a,b,c,d,e,f,g,h,i,j,k\n0,造影剤,dup\n1,肺,はい\n2,肺\n\n");
+		frmUpdate form = RunUpdate(place, Words + "3,腹部,ふくぶ\n0,,x\n0,a,b,c,d,e,f,g,h,i,j,k\n0,造影剤,dup\n1,肺,はい\n2,肺\n\n1.5,肺\n");
 
 		string message = Control<Label>(form, "lblMessage2").Text;
 		string errorFile = message.Substring("エラー内容を".Length, message.Length - "エラー内容を".Length - "に出力しました。".Length);
 		string[] errors = File.ReadAllLines(errorFile, ShiftJis);
 		File.Delete(errorFile);
 
-		Assert.Equal("成功6件　失敗6件", Control<Label>(form, "lblMessage3").Text);
+		Assert.Equal(0, boxes);
+		Assert.Equal("成功6件　失敗7件", Control<Label>(form, "lblMessage3").Text);
 		Assert.Equal(new[] { "心臓造影|しんぞうぞうえい|cardiac angiography||||||||1.0", "造影剤|ぞうえいざい|contrast medium||||||||1.0", "胸部|きょうぶ|chest, updated||||||||1.0" },
 			place.Rows("SELECT * FROM Dict ORDER BY rowid"));
 		Assert.Equal(new[] { DateTime.Now.ToString("yyyy/MM/dd") + "|1.0" }, place.Rows("SELECT UpdateDate, Version FROM Version"));
@@ -55,7 +69,8 @@ public class UpdateTests
 			"10,追加,項目数オーバー。",
 			"11,追加,対象のデータは既に存在します。",
 			"12,更新,対象のデータが存在しません。",
-			"13,削除,対象のデータが存在しません。" },
+			"13,削除,対象のデータが存在しません。",
+			"15,,処理フラグの値が不正です。" },
 			errors.Select(line => line.Substring(line.IndexOf("words.csv,") + "words.csv,".Length)));
 		form.Close();
 	}
@@ -84,6 +99,19 @@ public class UpdateTests
 	}
 
 	[Fact]
+	public void UpdateThatThrowsIsReportedAndTheButtonsWorkAgain()
+	{
+		TestPlace place = new TestPlace();
+		place.Execute("DROP TABLE Dict");
+		frmUpdate form = RunUpdate(place, Words);
+
+		Assert.Equal(1, boxes);
+		Assert.True(Control<Button>(form, "btnUpdate").Enabled);
+		Assert.True(Control<Button>(form, "btnExit").Enabled);
+		form.Close();
+	}
+
+	[Fact]
 	public void InsertReportsADatabaseFailureAsOtherError()
 	{
 		TestPlace place = new TestPlace();
@@ -99,6 +127,7 @@ public class UpdateTests
 	public void CsvFieldsInQuotesKeepTheirCommas()
 	{
 		Assert.Equal(new[] { "0", "a,b,c", "d", "e" }, CSVParser.GetTokens("0,\"a,b,c\",d,\"e\""));
+		Assert.Equal(new[] { "0", "a,,b", "c" }, CSVParser.GetTokens("0,\"a,,b\",c"));
 		Assert.Equal("0,\"a,b\",c", CSVParser.JoinData(new object[] { "0", "a,b", "c" }));
 	}
 }

@@ -56,7 +56,11 @@ namespace Update
             {
                 return false;
             }
-            int s = int.Parse(state);
+            int s;
+            if (!int.TryParse(state, out s))
+            {
+                return false;
+            }
             if (s == STATE_ADD || s == STATE_UPD || s == STATE_DEL)
             {
                 return true;
@@ -69,7 +73,10 @@ namespace Update
             int s = -1;
             if (StringUtil.IsNumeric(state))
             {
-                s = int.Parse(state);
+                if (!int.TryParse(state, out s))
+                {
+                    s = -1;
+                }
             }
             if (s == STATE_ADD) return "追加";
             if (s == STATE_UPD) return "更新";
@@ -175,7 +182,7 @@ namespace Update
                         // The field closes only when the first quote in the piece is its last
                         // character; a piece with a quote elsewhere is appended with its comma and
                         // the scan keeps going.
-                        if (idx == cell.Length - 1)
+                        if (idx >= 0 && idx == cell.Length - 1)
                         {
                             //前後の「”」（一個づつ）を削除し、フィールドとして更新
                             tmp += "," + cell.Substring(0, (cell.Length - 1));

@@ -409,191 +409,203 @@ namespace Update
 			//ステータスバーに「更新中...」を表示
 			statusBarPanel1.Text = "更新中...";
 
-			object[] arrLines = CSVParser.Read(txtFile.Text, ""); 
-
-			//プログレスバーの設定
-			progressBar1.Minimum = 0;
-			// The loop sets Value up to Length - 1, and three steps follow it. With 10 lines,
-			// Maximum is 13 and Value ends at 12, so it never exceeds Maximum.
-			progressBar1.Maximum = arrLines.Length + 3;
-			progressBar1.Visible = true;
-			
-			//バージョンを格納する変数
-			string strVersion = "";
-
-			//CSVの中身を1件ずつデータベースに登録する
-			for (int i = 0; i < arrLines.Length; i++) 
+			try
 			{
-				// Update progress bar
-				progressBar1.Value = i;
+				object[] arrLines = CSVParser.Read(txtFile.Text, ""); 
 
-				String [] arrLine = (String []) arrLines[i];
+				//プログレスバーの設定
+				progressBar1.Minimum = 0;
+				// The loop sets Value up to Length - 1, and three steps follow it. With 10 lines,
+				// Maximum is 13 and Value ends at 12, so it never exceeds Maximum.
+				progressBar1.Maximum = arrLines.Length + 3;
+				progressBar1.Visible = true;
+			
+				//バージョンを格納する変数
+				string strVersion = "";
 
-				//先頭行はバージョン情報
-				if (i == 0) 
+				//CSVの中身を1件ずつデータベースに登録する
+				for (int i = 0; i < arrLines.Length; i++) 
 				{
-					// The first CSV row carries only the data version. It is never imported and is
-					// passed to every insert and update.
-					strVersion = arrLine[0].Trim();
-				}
-				//空行は何もしない
-				else if (arrLine.Length == 1 && arrLine[0].Trim() == "") 
-				{
-					// A blank line parses as one empty field. It is skipped without counting as
-					// success or error.
-					continue;
-				}
-				//項目数オーバー
-				else if (arrLine.Length > 11) 
-				{
-					String[] arrLineNew = new String[4];
-					arrLineNew[0] = strFileName;
-					// Error rows report a 1-based line number that counts the version row, so it
-					// matches the line in the source file.
-					arrLineNew[1] = (i + 1).ToString();
-					arrLineNew[2] = CSVConst.getStateName(arrLine[0].Trim());
-					arrLineNew[3] = "項目数オーバー。";
-					arrLinesError.Add(arrLineNew);
+					// Update progress bar
+					progressBar1.Value = i;
 
-					continue;
-				}
-				//処理フラグの値チェック
-				else if (!CSVConst.isValidState(arrLine[0].Trim())) 
-				{
-					String[] arrLineNew = new String[4];
-					arrLineNew[0] = strFileName;
-					arrLineNew[1] = (i + 1).ToString();
-					arrLineNew[2] = CSVConst.getStateName(arrLine[0].Trim());
-					arrLineNew[3] = "処理フラグの値が不正です。";
-					arrLinesError.Add(arrLineNew);
+					String [] arrLine = (String []) arrLines[i];
 
-					continue;
-				}
-				//辞書の1項目目のチェック
-				else if (arrLine.Length < 2 || arrLine[1].Trim() == "") 
-				{
-					String[] arrLineNew = new String[4];
-					arrLineNew[0] = strFileName;
-					arrLineNew[1] = (i + 1).ToString();
-					arrLineNew[2] = CSVConst.getStateName(arrLine[0].Trim());
-					arrLineNew[3] = "辞書の1項目目が入力されていません。";
-					arrLinesError.Add(arrLineNew);
-
-					continue;
-				}
-				else
-				{
-					// This branch is reached only after the flag passed isValidState and the first
-					// dictionary field is non-empty.
-					int intState = int.Parse(arrLine[0].Trim());
-
-					//Dictインスタンスを生成
-					Dict dict = new Dict(arrLine); 
-					
-					//DictDAOのインスタンスを生成
-					dao = new DictDAO(iniFilePath);
-					
-					//DictResultのインスタンスを生成
-					DictResult result = null;
-					
-					//処理（追加・更新・削除）の実行
-					if (intState == CSVConst.STATE_ADD) 
+					//先頭行はバージョン情報
+					if (i == 0) 
 					{
-						result = dao.insert(dict, strVersion); 
+						// The first CSV row carries only the data version. It is never imported and is
+						// passed to every insert and update.
+						strVersion = arrLine[0].Trim();
 					}
-					else if (intState == CSVConst.STATE_UPD) 
+					//空行は何もしない
+					else if (arrLine.Length == 1 && arrLine[0].Trim() == "") 
 					{
-						result = dao.update(dict, strVersion);
+						// A blank line parses as one empty field. It is skipped without counting as
+						// success or error.
+						continue;
 					}
-					else if (intState == CSVConst.STATE_DEL) 
+					//項目数オーバー
+					else if (arrLine.Length > 11) 
 					{
-						result = dao.delete(dict);
+						String[] arrLineNew = new String[4];
+						arrLineNew[0] = strFileName;
+						// Error rows report a 1-based line number that counts the version row, so it
+						// matches the line in the source file.
+						arrLineNew[1] = (i + 1).ToString();
+						arrLineNew[2] = CSVConst.getStateName(arrLine[0].Trim());
+						arrLineNew[3] = "項目数オーバー。";
+						arrLinesError.Add(arrLineNew);
+
+						continue;
 					}
-					
-					//処理に成功した場合は成功件数カウンタを加算し、
-					//失敗した場合は、エラー行に格納する
-					if (result.getResultCd() == DictResult.RESULT_SUCCESS) 
+					//処理フラグの値チェック
+					else if (!CSVConst.isValidState(arrLine[0].Trim())) 
 					{
-						intCountSuccess ++;
-					} 
-					else 
-					{
-						// Each error row holds the file name, line number, flag name and message,
-						// in that order.
 						String[] arrLineNew = new String[4];
 						arrLineNew[0] = strFileName;
 						arrLineNew[1] = (i + 1).ToString();
 						arrLineNew[2] = CSVConst.getStateName(arrLine[0].Trim());
-						arrLineNew[3] = result.getResultMessage();
+						arrLineNew[3] = "処理フラグの値が不正です。";
 						arrLinesError.Add(arrLineNew);
+
+						continue;
+					}
+					//辞書の1項目目のチェック
+					else if (arrLine.Length < 2 || arrLine[1].Trim() == "") 
+					{
+						String[] arrLineNew = new String[4];
+						arrLineNew[0] = strFileName;
+						arrLineNew[1] = (i + 1).ToString();
+						arrLineNew[2] = CSVConst.getStateName(arrLine[0].Trim());
+						arrLineNew[3] = "辞書の1項目目が入力されていません。";
+						arrLinesError.Add(arrLineNew);
+
+						continue;
+					}
+					else
+					{
+						// This branch is reached only after the flag passed isValidState and the first
+						// dictionary field is non-empty.
+						int intState = int.Parse(arrLine[0].Trim());
+
+						//Dictインスタンスを生成
+						Dict dict = new Dict(arrLine); 
+					
+						//DictDAOのインスタンスを生成
+						dao = new DictDAO(iniFilePath);
+					
+						//DictResultのインスタンスを生成
+						DictResult result = null;
+					
+						//処理（追加・更新・削除）の実行
+						if (intState == CSVConst.STATE_ADD) 
+						{
+							result = dao.insert(dict, strVersion); 
+						}
+						else if (intState == CSVConst.STATE_UPD) 
+						{
+							result = dao.update(dict, strVersion);
+						}
+						else if (intState == CSVConst.STATE_DEL) 
+						{
+							result = dao.delete(dict);
+						}
+					
+						//処理に成功した場合は成功件数カウンタを加算し、
+						//失敗した場合は、エラー行に格納する
+						if (result.getResultCd() == DictResult.RESULT_SUCCESS) 
+						{
+							intCountSuccess ++;
+						} 
+						else 
+						{
+							// Each error row holds the file name, line number, flag name and message,
+							// in that order.
+							String[] arrLineNew = new String[4];
+							arrLineNew[0] = strFileName;
+							arrLineNew[1] = (i + 1).ToString();
+							arrLineNew[2] = CSVConst.getStateName(arrLine[0].Trim());
+							arrLineNew[3] = result.getResultMessage();
+							arrLinesError.Add(arrLineNew);
+						}
+					}
+				}
+				//辞書登録終了
+				progressBar1.Value +=1;
+			
+				//エラー行がある場合は、エラー出力にデータを出力
+				if (arrLinesError.Count > 0) 
+				{
+					//エラーファイル名の取得
+					String strErrorFile = this.getErrorFilePath();
+
+					//エラー行をエラーファイルに出力
+					CSVParser.Write(strErrorFile, arrLinesError.ToArray(), "");
+
+					//メッセージ
+					lblMessage1.Text = "更新できなかったデータが存在します。";
+					lblMessage2.Text = "エラー内容を" + strErrorFile + "に出力しました。";
+					lblMessage3.Text = "成功" + intCountSuccess + "件　失敗" + arrLinesError.Count + "件";
+				} 
+				else 
+				{
+					//エラー行がない場合はエラーなしのメッセージを表示
+					lblMessage1.Text = "正常に更新されました。";
+					lblMessage2.Text = "";
+					lblMessage3.Text = "成功" + intCountSuccess + "件　失敗" + arrLinesError.Count + "件";
+				}
+				progressBar1.Value +=1;
+
+				//バージョン登録
+				if(intCountSuccess > 0){
+					// This uses the DAO from the last row that reached the database. A success count
+					// above zero means one was created. The trimmed text, already checked by
+					// DateTime.Parse, is stored, not the parsed value.
+					dao.addVersion(txtUpdateDate.Text, strVersion);
+				}
+				progressBar1.Value +=1;
+			
+				//成功件数が1件以上の場合
+				if (intCountSuccess > 0) 
+				{
+					try 
+					{
+						// インデックス作成を実行
+						statusBarPanel1.Text = "インデックス作成中...";
+						GetaManager getaManager = new GetaManager(iniFilePath);
+						getaManager.createIndex();
+					} 
+					catch (Exception) 
+					{
+						// An index failure is only reported. The success and failure counts already
+						// shown are left as they are.
+						MessageBox.Show("インデックスの作成に失敗しました。");
 					}
 				}
 			}
-			//辞書登録終了
-			progressBar1.Value +=1;
-			
-			//エラー行がある場合は、エラー出力にデータを出力
-			if (arrLinesError.Count > 0) 
+			catch (Exception ex)
 			{
-				//エラーファイル名の取得
-				String strErrorFile = this.getErrorFilePath();
-
-				//エラー行をエラーファイルに出力
-				CSVParser.Write(strErrorFile, arrLinesError.ToArray(), "");
-
-				//メッセージ
-				lblMessage1.Text = "更新できなかったデータが存在します。";
-				lblMessage2.Text = "エラー内容を" + strErrorFile + "に出力しました。";
-				lblMessage3.Text = "成功" + intCountSuccess + "件　失敗" + arrLinesError.Count + "件";
-			} 
-			else 
+				// A file that cannot be read or a database call that throws ends the update here; the
+				// rows already stored stay, and the buttons below are enabled again.
+				Console.WriteLine(ex.StackTrace);
+				MessageBox.Show("アップデートに失敗しました。\n" + ex.Message);
+			}
+			finally
 			{
-				//エラー行がない場合はエラーなしのメッセージを表示
-				lblMessage1.Text = "正常に更新されました。";
-				lblMessage2.Text = "";
-				lblMessage3.Text = "成功" + intCountSuccess + "件　失敗" + arrLinesError.Count + "件";
-			}
-			progressBar1.Value +=1;
+				//プログレスバーを非表示に
+				progressBar1.Visible = false;
 
-			//バージョン登録
-			if(intCountSuccess > 0){
-				// This uses the DAO from the last row that reached the database. A success count
-				// above zero means one was created. The trimmed text, already checked by
-				// DateTime.Parse, is stored, not the parsed value.
-				dao.addVersion(txtUpdateDate.Text, strVersion);
-			}
-			progressBar1.Value +=1;
+				//ステータスバーの「更新中...」を消す
+				statusBarPanel1.Text = "";
+
+				//カーソルをもとに戻して
+				Cursor.Current = Cursors.Default;
 			
-			//成功件数が1件以上の場合
-			if (intCountSuccess > 0) 
-			{
-				try 
-				{
-					// インデックス作成を実行
-					statusBarPanel1.Text = "インデックス作成中...";
-					GetaManager getaManager = new GetaManager(iniFilePath);
-					getaManager.createIndex();
-				} 
-				catch (Exception) 
-				{
-					// An index failure is only reported. The success and failure counts already
-					// shown are left as they are.
-					MessageBox.Show("インデックスの作成に失敗しました。");
-				}
+				//ボタンを押せる状態に戻す
+				btnUpdate.Enabled = true;
+				btnExit.Enabled = true;
 			}
-
-			//プログレスバーを非表示に
-			progressBar1.Visible = false;
-
-			//ステータスバーの「更新中...」を消す
-			statusBarPanel1.Text = "";
-
-			//カーソルをもとに戻して
-			Cursor.Current = Cursors.Default;
-			
-			//ボタンを押せる状態に戻す
-			btnUpdate.Enabled = true;
-			btnExit.Enabled = true;
 		}
 
 		 /// <summary>

@@ -75,6 +75,9 @@ namespace Search
 		public ResultDict[] directSearch(string keyword)
 		{
 			ArrayList list = new ArrayList();
+			// Word1 of each row already in the list; a row that a later query matches again through
+			// another column is skipped.
+			Hashtable listed = new Hashtable();
 
 			//直接検索
 			String sql = "SELECT * FROM Dict WHERE Word1 = ? OR Word2 = ? OR Word3 = ?";
@@ -93,6 +96,7 @@ namespace Search
 
 				while (reader.Read())
 				{
+					listed[reader.GetString(0)] = null;
 					// The two leading placeholder fields fill the number and weight slots, which
 					// ResultDict skips as non-numeric, so the four columns land in word[0..3].
 					list.Add(new ResultDict("dummyString" + '\t' + "dummyString" + '\t' + reader.GetString(0) + '\t' + reader.GetString(1) + '\t' + reader.GetString(2) + '\t' + reader.GetString(3)));
@@ -129,8 +133,8 @@ namespace Search
 			try
 			{
 				OleDbCommand command = new OleDbCommand(sql, connection);
-				// The "_" requires at least one more character, so the exact matches already added
-				// are not listed again. For "ab", "abc" matches but "ab" does not.
+				// The "_" requires at least one more character, so a column equal to the keyword does
+				// not match here. For "ab", "abc" matches but "ab" does not.
 				command.Parameters.AddWithValue("@Word1", keyword + "_%");
 				command.Parameters.AddWithValue("@Word2", keyword + "_%");
 				command.Parameters.AddWithValue("@Word3", keyword + "_%");
@@ -140,6 +144,8 @@ namespace Search
 
 				while (reader.Read())
 				{
+					if (listed.Contains(reader.GetString(0))) { continue; }
+					listed[reader.GetString(0)] = null;
 					list.Add(new ResultDict("dummyString" + '\t' + "dummyString" + '\t' + reader.GetString(0) + '\t' + reader.GetString(1) + '\t' + reader.GetString(2) + '\t' + reader.GetString(3)));
 				}
 			}
@@ -180,6 +186,8 @@ namespace Search
 
 				while (reader.Read())
 				{
+					if (listed.Contains(reader.GetString(0))) { continue; }
+					listed[reader.GetString(0)] = null;
 					list.Add(new ResultDict("dummyString" + '\t' + "dummyString" + '\t' + reader.GetString(0) + '\t' + reader.GetString(1) + '\t' + reader.GetString(2) + '\t' + reader.GetString(3)));
 				}
 			}
