@@ -36,7 +36,7 @@ namespace Update
         /// <summary>
         /// Eleven columns: the heading number in column 0 plus the ten words read by Dict.
         /// </summary>
-        public static int MAX_COLUMN_MUN = 11;
+        public static int MAX_COLUMN_NUM = 11;
         public static int MAX_WORD_SIZE = 255;
 
         /// <summary>

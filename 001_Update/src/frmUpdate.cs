@@ -446,7 +446,7 @@ namespace Update
 						continue;
 					}
 					//項目数オーバー
-					else if (arrLine.Length > 11) 
+					else if (arrLine.Length > CSVConst.MAX_COLUMN_NUM) 
 					{
 						String[] arrLineNew = new String[4];
 						arrLineNew[0] = strFileName;
