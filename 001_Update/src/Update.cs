@@ -186,7 +186,7 @@ namespace Update
                         {
                             //前後の「”」（一個づつ）を削除し、フィールドとして更新
                             tmp += "," + cell.Substring(0, (cell.Length - 1));
-                            Result.Add(tmp.Clone());
+                            Result.Add(tmp);
                             tmp = "";
                             state = ScanState.Normal;//通常に戻す
                         }
@@ -198,7 +198,7 @@ namespace Update
                 }
             }//foreach
             //分けた「フィールド」の配列を戻す。
-            return (string[])Result.ToArray(Type.GetType("System.String"));
+            return (string[])Result.ToArray(typeof(string));
 
         }//GetTokens
 
